@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Input;
 using Financial_Manager.Tools;
+using Tools;
 
 namespace WelroDex
 {

@@ -18,8 +18,8 @@ using WelroDex;
 using XML_Editor;
 using System.Reflection;
 using CANIO_Setup.CANIOData;
-using eHex;
 using EHex;
+using CANIOSource = CANIO_Setup.CANIOData.CANIOSource;
 using System.Windows;
 using CANIO_Setup.Flash_Patterns;
 using System.Windows.Controls;
@@ -152,7 +152,7 @@ namespace CANIO_Setup.Downloader
 
 			BackgroundWorker worker = (BackgroundWorker)sender;
 
-			CANIODevice device = XMLReader.ReadXML(CANIOFile, WelroDex.WelroDex.Devices.ToArray(), CANLib.CANLib.ConnectionPoints.ToArray(), Patterns.PatternList.ToArray());
+			CANIODevice device = XML_Editor.XMLReader.ReadXML(CANIOFile, WelroDex.WelroDex.Devices.ToArray(), CANLib.CANLib.ConnectionPoints.ToArray(), Patterns.PatternList.ToArray());
 
             #region MPH
             if (device.GALLATRODevice.Screen != null)

@@ -16,7 +16,7 @@ namespace CANIO_Setup.GUI
 
         CANIODevice Device { get; set; }
 
-        Preferences.Preferences Preferences { set; }
+        CANIO_Setup.Preferences.Preferences Preferences { set; }
 
         void Dispose();
 

@@ -23,7 +23,7 @@ namespace CANIO_Setup.GUI
 
         bool _isOverCurrentEnabled;
 
-        Preferences.Preferences _Preferences;
+        CANIO_Setup.Preferences.Preferences _Preferences;
 
         CANIOOutputFilterUI _SelectedOutputFilter;
         ObservableCollection<CANIOOutputFilterUI> _OutputFilters;
@@ -247,7 +247,7 @@ namespace CANIO_Setup.GUI
         }
         #endregion
 
-        public Preferences.Preferences Preferences { set { _Preferences = value; } }
+        public CANIO_Setup.Preferences.Preferences Preferences { set { _Preferences = value; } }
 
         #region Modes Stuff 
 
@@ -330,7 +330,7 @@ namespace CANIO_Setup.GUI
             _Device = new CANIODevice();
             _Patterns = Patterns.PatternList;
             
-            WelroDex = new ObservableCollection<WelroDex.GALLATRO_Device>(WelroDex.WelroDex.Devices.Where(x=>x.Visible));
+            WelroDex = new ObservableCollection<WelroDex.GALLATRO_Device>(global::WelroDex.WelroDex.Devices.Where(x=>x.Visible));
             ConnectionPoints = new ObservableCollection<ConnectionPoint>(CANLib.CANLib.ConnectionPoints);
             OutputFilters = new ObservableCollection<CANIOOutputFilterUI>();
 
@@ -361,7 +361,7 @@ namespace CANIO_Setup.GUI
             _Device = new CANIODevice();
             _Patterns = Patterns.PatternList;
 
-            WelroDex = new ObservableCollection<WelroDex.GALLATRO_Device>(WelroDex.WelroDex.Devices.Where(x => x.Visible));
+            WelroDex = new ObservableCollection<WelroDex.GALLATRO_Device>(global::WelroDex.WelroDex.Devices.Where(x => x.Visible));
             ConnectionPoints = new ObservableCollection<ConnectionPoint>(CANLib.CANLib.ConnectionPoints);
             OutputFilters = new ObservableCollection<CANIOOutputFilterUI>();
 

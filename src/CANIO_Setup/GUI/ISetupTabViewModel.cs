@@ -1,0 +1,10 @@
+namespace CANIO_Setup.GUI
+{
+    /// <summary>
+    /// A tab of the setup page.
+    /// </summary>
+    interface ISetupTabViewModel
+    {
+        string Header { get; }
+    }
+}
