@@ -118,7 +118,7 @@ namespace mru
             // remove extra rows
             foreach (DataRow dr in dt.Select())
             {
-                if (i++ > maxFiles) dr.Delete(); // Enough Files.
+                if (++i > maxFiles) dr.Delete(); // Enough Files.
             }
             dt.AcceptChanges();
 
