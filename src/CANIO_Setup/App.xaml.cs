@@ -1,5 +1,6 @@
 using CANIO_Setup;
 using CANIO_Setup.Flash_Patterns;
+using CANIO_Setup.Properties;
 using GUI;
 using WelroDex;
 using System;
@@ -67,9 +68,29 @@ namespace CANIO_Setup
             WelroDex.WelroDex.Build(false);
             CANIO_Setup.Flash_Patterns.Patterns.Build();
             CANLib.CANLib.Build();
+            UpdateCANLib();
+        }
 
+        /// <summary>
+        /// Checks for a newer CAN library and fetches it, as the update preference says, before the window reads the library.
+        /// </summary>
+        private void UpdateCANLib()
+        {
+            var preferences = new Preferences.Preferences();
+            if (preferences.SelectedUpdateOption == 0) return;
 
-            
+            preferences.update_attempt();
+            bool available = GALLATRO.CANLib.CANLibUpdater.IsUpdateAvailable(Settings.Default.CANLibTimeStampURL, CANLib.CANLib.FileName);
+            preferences.update_checked();
+            if (!available) return;
+
+            if (preferences.SelectedUpdateOption == 1 && MessageBox.Show("A newer CAN library is available. Download it now?", "CAN Library Update", MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
+
+            if (GALLATRO.CANLib.CANLibUpdater.GetUpdate(Settings.Default.CANLibURL, CANLib.CANLib.FileName, null))
+            {
+                preferences.update_updated();
+                CANLib.CANLib.Build();
+            }
         }
     }
 }

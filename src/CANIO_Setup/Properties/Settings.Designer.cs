@@ -36,5 +36,23 @@ namespace CANIO_Setup.Properties {
                 this["OpenDirectory"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8000/CANLibTimeStamp.xml")]
+        public string CANLibTimeStampURL {
+            get {
+                return ((string)(this["CANLibTimeStampURL"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8000/CANLib.xml")]
+        public string CANLibURL {
+            get {
+                return ((string)(this["CANLibURL"]));
+            }
+        }
     }
 }
