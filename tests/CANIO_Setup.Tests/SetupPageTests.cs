@@ -36,6 +36,10 @@ namespace CANIO_Setup.Tests
             page.GALLATRODeviceModes[1].selectedCMD.Execute(null);
             Assert.Equal(1, page.Device.GALLATRODeviceMode.ID);
             Assert.False(page.GALLATRODeviceModes[0].isSelected);
+
+            page.GALLATRODevice = page.WelroDex.Single(x => x.ProductNumber == 0xB1);
+            Assert.Equal(new[] { 0, 1 }, page.Device.OutputFilters.Select(x => x.Output.ID).OrderBy(x => x));
+            Assert.Equal(new[] { 0 }, page.GALLATRODeviceModes.Select(x => x.ID));
         }
 
         [Fact]

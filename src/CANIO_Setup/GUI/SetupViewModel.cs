@@ -618,6 +618,7 @@ namespace CANIO_Setup.GUI
                         {
                             _Device.OutputFilters.Remove(tmpoutputfilter[i].OutputFilter);
                             tmpoutputfilter.RemoveAt(i);
+                            i--;
                         }
                         else if (tmpoutputfilter[i].Output.ID > GALLATRODevice.Outputs[i].ID)
                         {
@@ -650,10 +651,14 @@ namespace CANIO_Setup.GUI
                             }
                         }
                         OutputFilters.Add(tmpfiltersui);
+                        tmpoutputfilter.Insert(i, tmpfiltersui);
                     }
                 }
 
             }
+            // Outputs the new device does not have leave the configuration.
+            for (int i = GALLATRODevice?.Outputs.Count ?? 0; i < tmpoutputfilter.Count; i++)
+                _Device.OutputFilters.Remove(tmpoutputfilter[i].OutputFilter);
             #endregion
 
             #region Update Tab
