@@ -16,7 +16,8 @@ namespace GUI
 
         private void RecentFile_Click(object sender, RoutedEventArgs e)
         {
-            ((CANIOViewModel)DataContext).OpenRecentCMD.Execute(((MenuItem)e.OriginalSource).Header);
+            if (e.OriginalSource != sender)
+                ((CANIOViewModel)DataContext).OpenRecentCMD.Execute(((MenuItem)e.OriginalSource).Header);
         }
     }
 }
