@@ -147,7 +147,7 @@ namespace GUI
             CANIODevice device;
             try
             {
-                device = XML_Editor.XMLReader.ReadXML(File, WelroDex.WelroDex.Devices.ToArray(), CANLib.CANLib.ConnectionPoints.ToArray(), Patterns.PatternList.ToArray());
+                device = XML_Editor.XMLReader.ReadXML(File, WelroDex.WelroDex.Devices.Where(x => x.Visible).ToArray(), CANLib.CANLib.ConnectionPoints.ToArray(), Patterns.PatternList.ToArray());
             }
             catch (Exception ex)
             {

@@ -9,10 +9,13 @@ namespace CANIO_Setup.Tests
 {
     public class SetupPageTests
     {
-        static SetupViewModel NewPage()
+        static SetupViewModel NewPage(int product = 0, int point = 0)
         {
             Catalogues.Build();
-            return new SetupViewModel(null);
+            var page = new SetupViewModel(null);
+            if (product != 0) page.GALLATRODevice = page.WelroDex.Single(x => x.ProductNumber == product);
+            if (point != 0) page.ConnectionPoint = page.ConnectionPoints.Single(x => x.ID == point);
+            return page;
         }
 
         [Fact]
@@ -45,9 +48,7 @@ namespace CANIO_Setup.Tests
         [Fact]
         public void ConnectionPointChangeRepicksEachOutputsFilter()
         {
-            var page = NewPage();
-            page.GALLATRODevice = page.WelroDex.Single(x => x.ProductNumber == 0xAC);
-            page.ConnectionPoint = page.ConnectionPoints.Single(x => x.ID == 1);
+            var page = NewPage(0xAC, 1);
 
             var analog = page.OutputFilters.Single(x => x.Output.ID == 0);
             var plain = page.OutputFilters.Single(x => x.Output.ID == 1);
@@ -66,9 +67,7 @@ namespace CANIO_Setup.Tests
         [Fact]
         public void FilterChoiceSetsTheOutputModes()
         {
-            var page = NewPage();
-            page.GALLATRODevice = page.WelroDex.Single(x => x.ProductNumber == 0xAC);
-            page.ConnectionPoint = page.ConnectionPoints.Single(x => x.ID == 1);
+            var page = NewPage(0xAC, 1);
             var output = page.OutputFilters.Single(x => x.Output.ID == 0);
 
             output.Filter = output.Filters.Single(x => x.Name == "Speed");
@@ -88,8 +87,7 @@ namespace CANIO_Setup.Tests
         [Fact]
         public void OverCurrentAndDropOutVoltageStayWithinTheOutputsLimits()
         {
-            var page = NewPage();
-            page.GALLATRODevice = page.WelroDex.Single(x => x.ProductNumber == 0xAC);
+            var page = NewPage(0xAC);
             var output = page.OutputFilters.Single(x => x.Output.ID == 1);
 
             output.OverCurrent = "50";
