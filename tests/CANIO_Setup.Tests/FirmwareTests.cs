@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using EHex;
 using Xunit;
 using Version = CANIO_Setup.Downloader.Version;
@@ -39,8 +40,10 @@ namespace CANIO_Setup.Tests
         [Fact]
         public void AboutListsTheShippedFirmware()
         {
-            string firmware = new GUI.About.AboutViewModel().AvailableFirmwares;
-            Assert.Equal("BRANELOR LBC CAN Input/Output Controller: \tBRANELOR-LBC-CANIO_1V25.ehex\n", firmware);
+            var about = new GUI.About.AboutViewModel();
+            Assert.Equal("BRANELOR LBC CAN Input/Output Controller: \tBRANELOR-LBC-CANIO_1V25.ehex\n", about.AvailableFirmwares);
+            var newest = AssemblyVersionHistory.VersionHistory.OrderByDescending(x => x.Major).ThenByDescending(x => x.Minor).First();
+            Assert.EndsWith("Version: " + new System.Version(newest.Major, newest.Minor, 0, 0), about.Version);
         }
     }
 }
