@@ -91,7 +91,7 @@ public class AssemblyVersionInformation
 
     public AssemblyVersionInformation(int Major, int Minor, string When, string Who, string[] What)
     {
-        Stamp = Convert.ToDateTime(When);
+        Stamp = Convert.ToDateTime(When, System.Globalization.CultureInfo.InvariantCulture);
         this.Minor = Minor;
         this.Major = Major;
         User = Who;

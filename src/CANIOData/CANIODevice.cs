@@ -86,13 +86,25 @@ namespace CANIOData
             {
                 return false;
             }
+            if (CANSilentEnable != other.CANSilentEnable)
+            {
+                return false;
+            }
+            if (TextItems == null ? other.TextItems != null : !TextItems.SequenceEqual(other.TextItems))
+            {
+                return false;
+            }
+            if (Actions == null ? other.Actions != null : !Actions.SequenceEqual(other.Actions))
+            {
+                return false;
+            }
 
 
             return true;
         }
 
         /// <summary>
-        /// Provides a Deep Copy of this object
+        /// Provides a Deep Copy of this object; the copy's text item and action lists hold the same items
         /// </summary>
         /// <returns></returns>
         public CANIODevice Clone()
@@ -105,6 +117,9 @@ namespace CANIOData
                 SleepTimer = this.SleepTimer,
                 GALLATRODeviceMode = this.GALLATRODeviceMode?.Clone(),
                 isAcknowledgeEnabled = this.isAcknowledgeEnabled,
+                TextItems = this.TextItems?.ToList(),
+                Actions = this.Actions?.ToList(),
+                CANSilentEnable = this.CANSilentEnable,
             };
         }
 

@@ -93,6 +93,10 @@ namespace CANIOData
                     return false;
                 }
             }
+            if (OutputMode?.OutputMode != other.OutputMode?.OutputMode)
+            {
+                return false;
+            }
             if (OverCurrent != other.OverCurrent)
             {
                 return false;

@@ -31,7 +31,7 @@ namespace MCSC3
                 {
                     ds.ReadXml(filePath);
 
-                    foreach (DataTable t in ds.Tables) if (t.TableName != tableName) ds.Tables.Remove(t);
+                    foreach (DataTable t in ds.Tables.Cast<DataTable>().ToList()) if (t.TableName != tableName) ds.Tables.Remove(t);
 
                     if (!ds.Tables.Contains(tableName)) ds.Tables.Add(tableName);
                 }
@@ -199,9 +199,9 @@ namespace MCSC3
             save_xml();
         }
 
-        public short GetBool(string Name)
+        public bool GetBool(string Name)
         {
-            return Convert.ToInt16(dt.Select("SETTING= '" + EscapeFilterValue(Name) + "'").First()[colValue].ToString());
+            return Convert.ToBoolean(dt.Select("SETTING= '" + EscapeFilterValue(Name) + "'").First()[colValue].ToString());
         }
 
         public bool GetBool(string Name, bool Default)
@@ -244,9 +244,9 @@ namespace MCSC3
         void save_xml()
         {
             // Validate if Directory is created
-            if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+            if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(filePath))))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
             }
             ds.WriteXml(filePath);
         }

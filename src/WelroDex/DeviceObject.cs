@@ -31,7 +31,8 @@ namespace WelroDex
                 Name = this.Name,
                 ID = this.ID,
                 MaximumVoltage = this.MaximumVoltage,
-                MaximumCurrent = this.MaximumCurrent
+                MaximumCurrent = this.MaximumCurrent,
+                MaximumFrequency = this.MaximumFrequency
             };
         }
 
@@ -141,6 +142,7 @@ namespace WelroDex
             var tmpDevice = new GALLATRO_Device
             {
                 Name = this.Name,
+                ShortName = this.ShortName,
                 ProductNumber = this.ProductNumber,
                 Outputs = this.Outputs?.Clone(),
                 Inputs = this.Inputs?.Clone(),

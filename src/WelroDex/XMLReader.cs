@@ -45,10 +45,10 @@ namespace WelroDex
                             tmpOutput = new Device_Output();
                             tmpOutput.ID = Convert.ToInt32(reader.GetAttribute("ID"), 16);
                             tmpOutput.Name = reader.GetAttribute("Name");
-                            tmpOutput.MaximumVoltage = Convert.ToDecimal(reader.GetAttribute("MaximumVoltage"));
+                            tmpOutput.MaximumVoltage = Convert.ToDecimal(reader.GetAttribute("MaximumVoltage"), System.Globalization.CultureInfo.InvariantCulture);
                             try
                             {
-                                tmpOutput.MaximumCurrent = Convert.ToDecimal(reader.GetAttribute("MaximumCurrent"));
+                                tmpOutput.MaximumCurrent = Convert.ToDecimal(reader.GetAttribute("MaximumCurrent"), System.Globalization.CultureInfo.InvariantCulture);
                             }
                             catch
                             {

@@ -452,9 +452,8 @@ namespace XML_Editor
                             CANIOFrequencyOutputMode frequency = filtermode.OutputModes.Single(x => x is CANIOFrequencyOutputMode) as CANIOFrequencyOutputMode;
                             // For filter ID 65 only, both stored values are rescaled before use:
                             // MULTIPLIER 3 and DIVISOR 2 become 3 × 1000 = 3000 and 2 × 1609 =
-                            // 3218. This test reads Filter.ID, so it needs the preceding OUTPUT to
-                            // have resolved a filter.
-                            if (filtermode.Filter.ID == 65)
+                            // 3218. An output whose filter was not found is not rescaled.
+                            if (filtermode.Filter?.ID == 65)
                             {
                                 mul = (mul * 1000);
                                 div = (div * 1609);

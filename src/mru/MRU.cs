@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Data;
 using System.Collections.Generic;
 
@@ -62,7 +63,8 @@ namespace mru
             if (System.IO.File.Exists(filePath))
             {
                 ds.ReadXml(filePath);
-                foreach (DataTable t in ds.Tables) if (t.TableName != tableName) ds.Tables.Remove(t);
+                foreach (DataTable t in ds.Tables.Cast<DataTable>().ToList()) if (t.TableName != tableName) ds.Tables.Remove(t);
+                if (!ds.Tables.Contains(tableName)) ds.Tables.Add(tableName);
             }
             else
             {
@@ -98,6 +100,7 @@ namespace mru
             foreach (DataRow dr in dt.Select("MRUPATH= '" + EscapeFilterValue(FileName) + "'")) dr.Delete();
             dt.AcceptChanges();
             save_xml();
+            _PathsListChanged?.Invoke(this, new PathListChangedEventArgs(Paths));
         }
 
         public void addPath(string FileName)

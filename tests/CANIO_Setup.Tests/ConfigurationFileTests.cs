@@ -62,7 +62,9 @@ namespace CANIO_Setup.Tests
     <FLASHPATTERN DROPOUTVOLTAGE=""9000"" />
     <FREQUENCY MULTIPLIER=""3"" DIVISOR=""2"" />
   </OUTPUT>
-  <OUTPUT ID=""1"" FILT=""99"" DROPOUTCAN=""0"" OVERCURRENT=""5000"" OUTPUTMODE="""" />
+  <OUTPUT ID=""1"" FILT=""99"" DROPOUTCAN=""0"" OVERCURRENT=""5000"" OUTPUTMODE="""">
+    <FREQUENCY MULTIPLIER=""3"" DIVISOR=""2"" />
+  </OUTPUT>
 </CANIO>";
             CANIODevice device = Catalogues.Read(Catalogues.WriteTemp(file));
 
@@ -73,6 +75,7 @@ namespace CANIO_Setup.Tests
             Assert.Equal(3218u, frequency.Divisor);
             Assert.Null(device.OutputFilters[1].Filter);
             Assert.Null(device.OutputFilters[1].OutputMode);
+            Assert.Equal(2u, ((CANIOFrequencyOutputMode)device.OutputFilters[1].OutputModes[1]).Divisor);
         }
 
         [Fact]
@@ -105,6 +108,27 @@ namespace CANIO_Setup.Tests
             Assert.Equal("Flash Pattern", saved.OutputFilters[1].OutputMode.OutputModeString);
 
             saved.SleepTimer++;
+            Assert.False(device.Equals(saved));
+        }
+
+        [Fact]
+        public void CopyKeptToSpotUnsavedChangesHoldsEverySetting()
+        {
+            CANIODevice device = Catalogues.Read(Catalogues.WriteTemp(Revision17));
+            device.CANSilentEnable = true;
+            device.TextItems.Add(new CANIO_Setup.CANIOData.CANIOScreenTextItem());
+            device.Actions.Add(new CANIO_Setup.CANIOData.CANIOAction());
+            CANIODevice saved = device.Clone();
+
+            Assert.True(saved.CANSilentEnable);
+            Assert.Single(saved.TextItems);
+            Assert.Single(saved.Actions);
+            Assert.Equal("LBC-CANIO", saved.GALLATRODevice.ShortName);
+            Assert.Equal(500, saved.GALLATRODevice.Outputs.Single(x => x.ID == 0).MaximumFrequency);
+            Assert.True(device.Equals(saved));
+
+            var speed = device.OutputFilters[0];
+            speed.OutputMode = speed.OutputModes[0];
             Assert.False(device.Equals(saved));
         }
     }

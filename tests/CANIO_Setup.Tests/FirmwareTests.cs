@@ -44,6 +44,17 @@ namespace CANIO_Setup.Tests
             Assert.Equal("BRANELOR LBC CAN Input/Output Controller: \tBRANELOR-LBC-CANIO_1V25.ehex\n", about.AvailableFirmwares);
             var newest = AssemblyVersionHistory.VersionHistory.OrderByDescending(x => x.Major).ThenByDescending(x => x.Minor).First();
             Assert.EndsWith("Version: " + new System.Version(newest.Major, newest.Minor, 0, 0), about.Version);
+
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ja-JP");
+            try
+            {
+                Assert.Equal(new System.DateTime(2024, 5, 16), new AssemblyVersionInformation(1, 78, "16MAY24", "MNTP", new string[0]).Stamp);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

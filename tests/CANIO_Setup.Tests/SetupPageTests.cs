@@ -62,6 +62,15 @@ namespace CANIO_Setup.Tests
             Assert.Same(page.ConnectionPoint.Filters.Single(x => x.ID == 0x10), analog.Filter);
             Assert.Null(plain.Filter);
             Assert.Null(plain.OutputFilter.Filter);
+
+            analog.Filter = analog.Filters.Single(x => x.Name == "-");
+            var source = new CANIO_Setup.CANIOData.CANIOSource.CANIOSourceVehicleCAN(page.ConnectionPoint.Filters[0]);
+            page.Device.TextItems.Add(new CANIO_Setup.CANIOData.CANIOScreenTextItem { Source = source });
+            page.ConnectionPoint = page.ConnectionPoints.Single(x => x.ID == 1);
+            Assert.Null(analog.OutputFilter.Filter);
+            Assert.Equal(0x10, source.Filter.ID);
+            page.ConnectionPoint = null;
+            Assert.Null(source.Filter);
         }
 
         [Fact]
@@ -137,6 +146,10 @@ namespace CANIO_Setup.Tests
 
             recent.deletePath("it's.cio");
             Assert.Equal(new[] { "b.cio", "d.cio" }, new mru.MRU(file, 3).Paths);
+
+            recent.deletePath("b.cio");
+            recent.deletePath("d.cio");
+            Assert.Empty(new mru.MRU(file, 3).Paths);
         }
     }
 }

@@ -358,13 +358,11 @@ namespace CANIO_Setup.CANIOData
         /// <summary>
         /// <see cref="object.GetHashCode"/> override
         /// </summary>
-        /// <returns><see cref="ID"/>, <see cref="Type"/>, and <see cref="Description"/> combined hash code</returns>
+        /// <returns><see cref="ID"/> hash code, as <see cref="Equals(object)"/> compares the ID alone</returns>
         public override int GetHashCode()
         {
             int hash = 17;
             hash = hash * 23 + this.ID.GetHashCode();
-            hash = hash * 23 + this.Type?.GetHashCode() ?? "".GetHashCode();
-            hash = hash * 23 + (this.Description.GetHashCode());
 
             return hash;
         }
@@ -476,13 +474,11 @@ namespace CANIO_Setup.CANIOData
         /// <summary>
         /// <see cref="object.GetHashCode"/> override
         /// </summary>
-        /// <returns><see cref="ID"/>, <see cref="Value"/>, and <see cref="Description"/> combined hash code</returns>
+        /// <returns><see cref="ID"/> hash code, as <see cref="Equals(object)"/> compares the ID alone</returns>
         public override int GetHashCode()
         {
             int hash = 17;
             hash = hash * 23 + this.ID.GetHashCode();
-            hash = hash * 23 + this.Value?.GetHashCode() ?? "".GetHashCode();
-            hash = hash * 23 + this.Description.GetHashCode();
 
             return hash;
         }

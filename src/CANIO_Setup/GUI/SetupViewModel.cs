@@ -486,6 +486,7 @@ namespace CANIO_Setup.GUI
                     try
                     {
                         tmpoutputfilter = device.OutputFilters.Single(x => x.Output.ID == output.ID);
+                        tmpopfp = (CANIOFlashPatternOutputMode)tmpoutputfilter.OutputModes[0];
 
                         tmpopfp.FlashPattern = tmpopfp.FlashPattern == null ? null : _Patterns.Single(x => x.ID == tmpopfp.FlashPattern.ID);
 
@@ -568,7 +569,7 @@ namespace CANIO_Setup.GUI
 
                     if (tmpfilt != null)
                     {
-                        item.Filter = item.Filters.SingleOrDefault(x => x.ID == tmpfilt.ID);
+                        item.Filter = item.Filters.FirstOrDefault(x => x.ID == tmpfilt.ID);
                     }
                     else
                     {
@@ -583,7 +584,7 @@ namespace CANIO_Setup.GUI
                 if (item.Source is CANIOData.CANIOSource.CANIOSourceVehicleCAN)
                 {
                     CANIOData.CANIOSource.CANIOSourceVehicleCAN tmpsrc = item.Source as CANIOData.CANIOSource.CANIOSourceVehicleCAN;
-                    tmpsrc.Filter = ConnectionPoint.Filters.SingleOrDefault(x => x.ID == tmpsrc.Filter.ID);
+                    tmpsrc.Filter = ConnectionPoint?.Filters.SingleOrDefault(x => x.ID == tmpsrc.Filter?.ID);
                 }
             }
             #endregion
