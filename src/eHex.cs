@@ -296,6 +296,7 @@ public class eHex
 		catch (Exception e)
 		{
 			MessageBox.Show(e.Message);
+			error = true;
 		}
 
 		if (error)
@@ -316,12 +317,13 @@ public class eHex
 
 		SourceInfo si = new SourceInfo();
 		si.Description = System.IO.Path.GetFileNameWithoutExtension(aFile);
+		StreamReader sr = null;
 
 		try
 		{
 			string l;
 			int linecounter = 0;
-			StreamReader sr = new System.IO.StreamReader(aFile);
+			sr = new System.IO.StreamReader(aFile);
 			while ((l=sr.ReadLine())!=null)
 			{
 				if (linecounter++ >= 13) break;
@@ -396,7 +398,7 @@ public class eHex
 			sr.Close();
 
 		}
-		catch { }
+		catch { sr?.Close(); }
 
 		return si;
 	}
@@ -414,7 +416,7 @@ public class eHex
 		bool TooManyRanges = false;
 		bool inrange = false;
 		int region_count = 0;
-		for (UInt32 i = start; i < 0x80000; i += 16)
+		for (UInt32 i = start; i < end; i += 16)
 		{
 			if (fl.used[i / 16])
 			{
@@ -438,6 +440,7 @@ public class eHex
 				}
 			}
 		}
+		if (inrange) fr[region_count].End = end;
 
 		if (TooManyRanges)
 		{

@@ -42,8 +42,8 @@ namespace CANIO_Setup.Downloader
 		private volatile bool DeviceAppStart;
 
 		private bool ACK;
-		private bool EraseAck;
-		private int EraseProg;
+		private volatile bool EraseAck;
+		private volatile int EraseProg;
 
 		private int EraseStart;
 		private int EraseEnd;
@@ -84,6 +84,12 @@ namespace CANIO_Setup.Downloader
 			this.DownloadWorker.DoWork += DownloadWork;
 			this.DownloadWorker.ProgressChanged += this.ProgressChanged;
 			this.DownloadWorker.WorkerReportsProgress = true;
+			this.DownloadWorker.RunWorkerCompleted += (sender, e) =>
+			{
+				if (e.Error == null) return;
+				this.SerialPort.Close();
+				this.ReportInformation("Error: " + e.Error.Message);
+			};
 
 			this.SerialPort = new GALLATROSerialPort();
 			this.SerialPort.BaudRate = 115200;
@@ -465,7 +471,7 @@ namespace CANIO_Setup.Downloader
 			};
 			tmr.Start();
 
-			while (attempts > 0 && this.ConnectedDevice is null)
+			while ((attempts > 0 || !System.Threading.Volatile.Read(ref sendRequest)) && this.ConnectedDevice is null)
             {
 				if (sendRequest)
 				{
@@ -556,6 +562,7 @@ namespace CANIO_Setup.Downloader
 				screen.AddRange(new byte[] { (byte)sti.Multiplier, (byte)(sti.Multiplier >> 8), (byte)(sti.Multiplier >> 16), (byte)(sti.Multiplier >> 24) });							//Multiplier
 				screen.AddRange(new byte[] { (byte)sti.Divisor, (byte)(sti.Divisor >> 8), (byte)(sti.Divisor >> 16), (byte)(sti.Divisor >> 24) });									//Divisor
 				List<ISource> l;
+				ISource src = sti.Source;
 				if (sti.Type.ID == 0x01)
 					l = scrnFilters;
 				else
@@ -564,12 +571,12 @@ namespace CANIO_Setup.Downloader
 				{
 					case 0x00:																						//Input Source
 						var t1 = sti.Source as CANIOSource.CANIOSourceInputs;
-						try { var s1 = l.Where(x => x.SourceID == 0x00).Single(x => (x as CANIOSource.CANIOSourceInputs).Input == t1.Input); }
+						try { src = l.Where(x => x.SourceID == 0x00).Single(x => (x as CANIOSource.CANIOSourceInputs).Input == t1.Input); }
 						catch { l.Add(sti.Source); }
 						break;
 					case 0x01:																						//Filter Source
 						var t2 = sti.Source as CANIOSource.CANIOSourceVehicleCAN;
-						try { var s2 = l.Where(x => x.SourceID == 0x01).Single(x => (x as CANIOSource.CANIOSourceVehicleCAN).Filter == t2.Filter); }
+						try { src = l.Where(x => x.SourceID == 0x01).Single(x => (x as CANIOSource.CANIOSourceVehicleCAN).Filter == t2.Filter); }
 						catch { l.Add(sti.Source); }
 						break;
                     case 0x02:
@@ -577,7 +584,7 @@ namespace CANIO_Setup.Downloader
 						break;
 				}
 				
-				screen.Add((byte)l.IndexOf(sti.Source));
+				screen.Add((byte)l.IndexOf(src));
 			}
 			d.AddRange(screen);
 
@@ -586,23 +593,24 @@ namespace CANIO_Setup.Downloader
 			foreach (CANIOAction a in device.Actions)
 			{
 				actions.Add((byte)a.Operation.ID);
+				ISource src = a.Source;
 				switch (a.Source.SourceID)
 				{
 					case 0x00:																						//Input Source
 						var t1 = a.Source as CANIOSource.CANIOSourceInputs;
-						try { var s1 = scrnFilters.Where(x => x.SourceID == 0x00).Single(x => (x as CANIOSource.CANIOSourceInputs).Input == t1.Input); }
+						try { src = scrnFilters.Where(x => x.SourceID == 0x00).Single(x => (x as CANIOSource.CANIOSourceInputs).Input == t1.Input); }
 						catch { scrnFilters.Add(a.Source); }
 						break;
 					case 0x01:																						//Filter Source
 						var t2 = a.Source as CANIOSource.CANIOSourceVehicleCAN;
-						try { var s2 = scrnFilters.Where(x => x.SourceID == 0x01).Single(x => (x as CANIOSource.CANIOSourceVehicleCAN).Filter == t2.Filter); }
+						try { src = scrnFilters.Where(x => x.SourceID == 0x01).Single(x => (x as CANIOSource.CANIOSourceVehicleCAN).Filter == t2.Filter); }
 						catch { scrnFilters.Add(a.Source); }
 						break;
 					case 0x02:
 						scrnFilters.Add(a.Source);
 						break;
 				}
-				actions.Add((byte)scrnFilters.IndexOf(a.Source));
+				actions.Add((byte)scrnFilters.IndexOf(src));
 			}
 			d.AddRange(actions);
 
@@ -765,7 +773,7 @@ namespace CANIO_Setup.Downloader
 
 			worker.ReportProgress(ProgVal(dataSize, byteToSend), new ProgressBarState(2));
 
-			while (byteToSend <= dataSize)
+			while (byteToSend < dataSize)
 			{
 				//Determine number of data bytes
 				int block = 128;
@@ -813,7 +821,7 @@ namespace CANIO_Setup.Downloader
 					Timeout = false;
 					tmr.Interval = 250;
 					tmr.Start();
-					while (ACKAddress != addr && !Timeout) ;
+					while (System.Threading.Volatile.Read(ref ACKAddress) != addr && !System.Threading.Volatile.Read(ref Timeout)) ;
 					if(Verbose && ACKAddress != addr)
 						this.ReportInformation("Write flash timeout (lastACK: 0x" + addr.ToString("X4") + ")");
 				}
@@ -854,6 +862,7 @@ namespace CANIO_Setup.Downloader
 			//WAIT for erase flash ack
 			int attempts = 3; //attempts to erase
 			this.EraseAck = false;
+			this.EraseProg = 0;
 			bool send = true;
 
 			//Set up timer for errors
@@ -869,7 +878,7 @@ namespace CANIO_Setup.Downloader
 			tmr1.Start(); //timed re-request for erase flash ack
 
 			//wait loop
-			while (attempts > 0 && !this.EraseAck && _lastEraseProg == 0)
+			while ((attempts > 0 || !System.Threading.Volatile.Read(ref send)) && !this.EraseAck && this.EraseProg == 0)
 			{
 				if (send)
 				{
@@ -890,7 +899,7 @@ namespace CANIO_Setup.Downloader
 				worker.ReportProgress(100, new ProgressBarState(2, Brushes.Red));
 				return true;
 			}
-			if (attempts == 0 && _lastEraseProg == 0) //if not successful, return false
+			if (attempts == 0 && this.EraseProg == 0) //if not successful, return false
 				return false;
 
 			//Track Progress if serial ack not received (GALLATRO 3800)
@@ -911,13 +920,13 @@ namespace CANIO_Setup.Downloader
 			tmr2.Start();
 
 			//Wait loop
-			while (!EraseAck && !isError)
+			while (!EraseAck && !System.Threading.Volatile.Read(ref isError))
 			{
 				if (this.EraseProg != _lastEraseProg)
 				{ //If new data is avaliable
 					tmr2.Stop();
 					double p = (double)(this.EraseProg - (double)FlashStart) / (double)totalMemory;
-					worker.ReportProgress(this.EraseProg, new ProgressBarState(2, Brushes.Red));
+					worker.ReportProgress((int)(p * 100), new ProgressBarState(2, Brushes.Red));
 					_lastEraseProg = this.EraseProg;
 					tmr2.Interval = 500;
 					tmr2.Start();
@@ -979,7 +988,7 @@ namespace CANIO_Setup.Downloader
 			tmr.Start();
 
 			//block while waiting for data;
-			while (!this.DeviceAppStart && !timeout) ;
+			while (!this.DeviceAppStart && !System.Threading.Volatile.Read(ref timeout)) ;
 			tmr.Stop();
 			return this.DeviceAppStart;
 		}
