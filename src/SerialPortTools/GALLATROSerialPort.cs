@@ -83,6 +83,7 @@ namespace SerialPortTools
                     if (buffer.Count > 1000)
                     {
                         DataReceivedCall(buffer.ToArray());
+                        buffer.Clear();
                     }
 
                     try
@@ -99,6 +100,15 @@ namespace SerialPortTools
                 if (buffer.Count > 0)
                 {
                     DataReceivedCall(buffer.ToArray());
+                }
+
+                // A scanner that had decided to stop as the last bytes came leaves them queued, so
+                // once it has ended a new one looks at them.
+                PacketSearcherThread?.Join();
+                if (!rx_data.IsEmpty)
+                {
+                    PacketSearcherThread = new Thread(GALLATRO_Packet_Search);
+                    PacketSearcherThread.Start();
                 }
 
             }

@@ -45,16 +45,11 @@ namespace SerialPortTools
 
         public new void Open()
         {
-            try
-            {
-                base.Open();
-                theBaseStream = BaseStream;
-                // From here on the GC will not run the stream's finalizer until Dispose
-                // re-registers it.
-                System.GC.SuppressFinalize(BaseStream);
-            }
-            catch
-            { }
+            base.Open();
+            theBaseStream = BaseStream;
+            // From here on the GC will not run the stream's finalizer until Dispose
+            // re-registers it.
+            System.GC.SuppressFinalize(BaseStream);
         }
 
         public new void Dispose()

@@ -20,6 +20,7 @@ namespace SerialPortTools
         /// The last scanned ports, used as the baseline that the next rescan is diffed against.
         /// </summary>
         private PortInfo[] SerialPorts;
+        private readonly object SerialPortsLock = new object();
 
         /// <summary>
         /// Compared with ordinal, case-sensitive string equality to the port field chosen by
@@ -42,11 +43,10 @@ namespace SerialPortTools
             add
             {
                 this._PortsChanged += value;
-                // Adding a handler raises the whole delegate at once, labelled Insertion, with the
-                // full current list as both the changed and the all-ports array. A new subscriber
-                // gets the initial state, and every earlier subscriber is called again as well.
+                // The new handler alone is called, labelled Insertion, with the full current list as
+                // both the changed and the all-ports array, so it gets the initial state.
                 PortInfo[] Port = GetAvailableSerialPorts();
-                this._PortsChanged?.Invoke(this, new PortsChangedArgs(MonitorEvent.Insertion, Port, Port));
+                value?.Invoke(this, new PortsChangedArgs(MonitorEvent.Insertion, Port, Port));
             }
             remove
             {
@@ -81,8 +81,11 @@ namespace SerialPortTools
 
         public void CleanUp()
         {
-            arrival.Stop();
-            removal.Stop();
+            arrival?.Stop();
+            removal?.Stop();
+            arrival?.Dispose();
+            removal?.Dispose();
+            ArrRemTimer?.Dispose();
         }
 
         public void SetDeviceMonitor(string SearchBy, MonitorType Monitortype)
@@ -119,8 +122,10 @@ namespace SerialPortTools
                 string Caption = info.Caption;
                 // The port name is the text inside the first parentheses. "USB Serial Device
                 // (COM3)" splits into "USB Serial Device ", "COM3" and "", and index 1 gives COM3.
-                // A caption without parentheses throws IndexOutOfRangeException.
-                info.PortName = Caption.Split('(', ')')[1];
+                // A device whose caption has none has no port name to open and is left out.
+                string[] CaptionParts = Caption.Split('(', ')');
+                if (CaptionParts.Length < 2) { port.Dispose(); continue; }
+                info.PortName = CaptionParts[1];
 
                 info.PNPDeviceID = (string)port["PNPDeviceID"];
                 // The description call relies on a SetupAPI property function that needs Vista or
@@ -134,7 +139,10 @@ namespace SerialPortTools
                     info.BusReportedDeviceDescription = "Windows version error";
                 }
                 availablePort.Add(info);
+                port.Dispose();
             }
+            ports.Dispose();
+            searcher.Dispose();
             return availablePort.ToArray();
         }
 
@@ -170,12 +178,9 @@ namespace SerialPortTools
 
 
             }
-            catch (ManagementException err)
+            catch (ManagementException)
             {
-                while(true)
-                {
-
-                }
+                // Without the watchers the ports are still listed, but changes are not followed.
             }
         }
 
@@ -240,7 +245,7 @@ namespace SerialPortTools
 
             PortInfo[] OldPortInfo, NewPortInfo;
 
-            lock (SerialPorts)
+            lock (SerialPortsLock)
             {
                 NewPortInfo = GetAvailableSerialPorts();
                 OldPortInfo = SerialPorts;

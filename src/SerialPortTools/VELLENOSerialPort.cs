@@ -71,6 +71,7 @@ namespace SerialPortTools
                     if (buffer.Count > 1000)
                     {
                         DataReceived?.Invoke(this, new SerialDataEventArgs(buffer.ToArray()));
+                        buffer.Clear();
                     }
                 }
 
@@ -79,6 +80,15 @@ namespace SerialPortTools
                 if (DataReceived != null)
                 {
                     DataReceived?.Invoke(this, new SerialDataEventArgs(buffer.ToArray()));
+                }
+
+                // A scanner that had decided to stop as the last bytes came leaves them queued, so
+                // once it has ended a new one looks at them.
+                PacketSearcherThread?.Join();
+                if (!rx_data.IsEmpty)
+                {
+                    PacketSearcherThread = new Thread(rx_VELLENO_Standard_Search);
+                    PacketSearcherThread.Start();
                 }
 
             }
@@ -180,7 +190,7 @@ namespace SerialPortTools
 
                                             VELLENOPacketReceived?.Invoke(this, new SerialDataEventArgs(buff));
 
-                                            for (int j = 0; j < rx_length; j++)
+                                            for (int j = 0; j < rx_length + 8 + 3; j++)
                                                 rx_data.TryDequeue(out byte _);
                                             rx_stage = 0;
                                         }
