@@ -505,7 +505,7 @@ namespace CANIO_Setup.Downloader
 			foreach (CANIOOutput o in device.OutputFilters)
 			{
 				d.Add((byte)o.Output.ID);				//Output ID
-				d.Add((byte)o.Filter.ID);				//Filter ID
+				d.Add((byte)(o.Filter?.ID ?? 255));		//Filter ID (255: none, as the page's "-- None --")
 				d.Add((byte)o.CANDropOut);				//CAN Drop Out Enable/Disable
 				int oc = Convert.ToInt32(o.OverCurrent * new decimal(1000));
 				d.AddRange(new byte[]{ (byte)oc, (byte)(oc >> 8) });
