@@ -166,7 +166,7 @@ namespace CANIO_Setup.Downloader
 				bool MPHFound = false;
 				CANIOScreenTextItem MPH = new CANIOScreenTextItem();
 				MPH.DisplayUnitOfMeasure = true;
-				MPH.Font = CANIOScreenTextFonts.Values.Single(x => x.ID == 0);
+				MPH.Font = CANIOScreenTextFonts.FiveBySeven;
 				MPH.Position = new Coordinate(110, 240);
 				CANLib.Filter f = null;
                 try
@@ -180,7 +180,7 @@ namespace CANIO_Setup.Downloader
                 }
 				MPH.Source = new CANIOSource.CANIOSourceVehicleCAN(f);
 				MPH.Text = "MPH";
-				MPH.Type = CANIOScreenTextTypes.Values.Single(x => x.ID == 3);
+				MPH.Type = CANIOScreenTextTypes.Value;
 				MPH.Multiplier = 5;
 				MPH.Divisor = 8;
 
@@ -563,7 +563,7 @@ namespace CANIO_Setup.Downloader
 				screen.AddRange(new byte[] { (byte)sti.Divisor, (byte)(sti.Divisor >> 8), (byte)(sti.Divisor >> 16), (byte)(sti.Divisor >> 24) });									//Divisor
 				List<ISource> l;
 				ISource src = sti.Source;
-				if (sti.Type.ID == 0x01)
+				if (sti.Type == CANIOScreenTextTypes.BinaryEnum)
 					l = scrnFilters;
 				else
 					l = scrnRules;
