@@ -90,9 +90,9 @@ namespace GUI
             get {
                 try {
                     if (OutputFilter.OutputMode is CANIOFlashPatternOutputMode)
-                        return (CANIO_Setup.GUI.Setup_View.IOutputModeView)OutputModes.Single(x=>x is OutputModeFlashPatternViewModel);
+                        return OutputModes.Single(x=>x is OutputModeFlashPatternViewModel);
                     else if (OutputFilter.OutputMode is CANIOFrequencyOutputMode)
-                        return (CANIO_Setup.GUI.Setup_View.IOutputModeView)OutputModes.Single(x => x is OutputModeFrequencyViewModel);
+                        return OutputModes.Single(x => x is OutputModeFrequencyViewModel);
                     else
                         return null;
                 }
@@ -109,9 +109,9 @@ namespace GUI
                     if (value == null)
                         temp = null;
                     else if(value is OutputModeFlashPatternViewModel)
-                        temp = (IOutputMode)OutputFilter.OutputModes.Single(x => x is CANIOFlashPatternOutputMode);
+                        temp = OutputFilter.OutputModes.Single(x => x is CANIOFlashPatternOutputMode);
                     else if(value is OutputModeFrequencyViewModel)
-                        temp = (IOutputMode)OutputFilter.OutputModes.Single(x => x is CANIOFrequencyOutputMode);
+                        temp = OutputFilter.OutputModes.Single(x => x is CANIOFrequencyOutputMode);
                 }
                 catch {
                     temp = null;
