@@ -57,8 +57,6 @@ namespace XML_Editor
                             // machine, so "1.3" reads as 1.3 even where the user's culture writes
                             // decimals with a comma.
                             revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
                             // Stops at the first CANIO element; later CANIO elements and
                             // everything after this point are never examined by this method.
                             break;
@@ -127,8 +125,6 @@ namespace XML_Editor
                             // Read again here for symmetry with the dispatcher; the device's
                             // contents do not depend on it in this method.
                             int revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
                             // Convert.ToInt32 turns a missing SleepTime into 0, and throws
                             // FormatException for text that is not an integer, which ends the
                             // whole load.
@@ -300,8 +296,6 @@ namespace XML_Editor
                         if (reader.Name == "CANIO")
                         {
                             int revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
 
                             // SleepTime is read the same way in every revision: a missing value
                             // gives 0.
@@ -504,8 +498,6 @@ namespace XML_Editor
                         if (reader.Name == "CANIO")
                         {
                             int revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
 
                             newDevice.SleepTimer = Convert.ToInt32(reader.GetAttribute("SleepTime"));
 
@@ -671,8 +663,6 @@ namespace XML_Editor
                         if (reader.Name == "CANIO")
                         {
                             int revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
 
                             newDevice.SleepTimer = Convert.ToInt32(reader.GetAttribute("SleepTime"));
 
@@ -833,8 +823,6 @@ namespace XML_Editor
                         if (reader.Name == "CANIO")
                         {
                             int revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
 
                             newDevice.SleepTimer = Convert.ToInt32(reader.GetAttribute("SleepTime"));
 
@@ -1008,8 +996,6 @@ namespace XML_Editor
                         if (reader.Name == "CANIO")
                         {
                             int revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
 
                             newDevice.SleepTimer = Convert.ToInt32(reader.GetAttribute("SleepTime"));
 
@@ -1187,8 +1173,6 @@ namespace XML_Editor
                         if (reader.Name == "CANIO")
                         {
                             int revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
 
                             newDevice.SleepTimer = Convert.ToInt32(reader.GetAttribute("SleepTime"));
 
@@ -1370,8 +1354,6 @@ namespace XML_Editor
                         if (reader.Name == "CANIO")
                         {
                             int revision = (int)(Convert.ToDecimal(reader.GetAttribute("Version"), System.Globalization.CultureInfo.InvariantCulture) * 10);
-                            string Filter = reader.GetAttribute("Filter");
-                            string Binary = reader.GetAttribute("Binary");
 
                             newDevice.SleepTimer = Convert.ToInt32(reader.GetAttribute("SleepTime"));
 
