@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using CANIOData;
 using Financial_Manager.Tools;
 using CANIO_Setup.Downloader;
