@@ -66,9 +66,9 @@ namespace CANIO_Setup.GUI.About
             {
                 string str = "";
                 var History = new List<AssemblyVersionInformation>(AssemblyVersionHistory.VersionHistory.OrderByDescending(x => x.Minor).OrderByDescending(x => x.Major));
-                for (int i2 = 0; i2 < 3; i2++)
+                for (int i = 0; i < 3; i++)
                 {
-                    AssemblyVersionInformation info = History[i2];
+                    AssemblyVersionInformation info = History[i];
                     str += info.GetVersionString() + "\t";
                     str += info.Stamp.ToShortDateString() + "\t";
                     str += "(" + info.User + ")";
